@@ -64,12 +64,13 @@ namespace Obtanix.Utility
         /// </summary>
         public void WriteTimer(TimeSpan value, float resolutionSeconds)
         {
-            WriteUInt32(checked((uint)Math.Round(value.TotalSeconds / resolutionSeconds)));
+            // Decimal keeps a resolution such as 0.01 exact, so a value read back matches the one written.
+            WriteUInt32(checked((uint)Math.Round((decimal)value.TotalSeconds / (decimal)resolutionSeconds)));
         }
 
         public TimeSpan ReadTimer(float resolutionSeconds)
         {
-            return TimeSpan.FromSeconds(ReadUInt32() * (double)resolutionSeconds);
+            return TimeSpan.FromSeconds((double)(ReadUInt32() * (decimal)resolutionSeconds));
         }
 
         private byte[] ReadBytes(int count)
