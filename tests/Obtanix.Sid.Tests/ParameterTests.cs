@@ -10,7 +10,7 @@ namespace Obtanix.Sid.Tests
     {
         private readonly List<List<ParameterDifferenceType>> _reports = new List<List<ParameterDifferenceType>>();
 
-        public void ParameterChanged(ParameterDescriptor parameterDescriptor, ParameterDescriptor otherDescriptor, List<ParameterDifferenceType> differences)
+        void ISidDifferencesCallback.ParameterChanged(ParameterDescriptor parameterDescriptor, ParameterDescriptor otherDescriptor, List<ParameterDifferenceType> differences)
         {
             _reports.Add(differences);
         }
