@@ -16,6 +16,8 @@ namespace Obtanix
         /// </summary>
         private const string TargetSpecification = "ProTechTPS 5418-6348B Version-57";
         private ProTechTPS54186348BVersion57Converter _ProTechTPS54186348BVersion57Converter;
+        private string _sourceSidSpecification;
+        private ISettingsAccess2 _settingsAccess;
         /// <summary>
         /// Maps each source SID specification this library accepts to the routine that converts it.
         /// Keys must be unique, because Add throws on a duplicate while the constructor runs.
@@ -81,11 +83,13 @@ namespace Obtanix
 
         private void ExecuteProTechTPS54186348BVersion57Converter(string sidSpecification, ISettingsAccess2 settingsAccess, IUserMessages userMessages)
         {
-            // The converter is built only on the first call, using that call's specification and
-            // settings access. Every later call reuses that instance.
-            if (_ProTechTPS54186348BVersion57Converter == null)
+            // The converter is built on the first call and again whenever the specification or
+            // settings access differs from the last one; a call with the same ones reuses it.
+            if (_ProTechTPS54186348BVersion57Converter == null || _sourceSidSpecification != sidSpecification || _settingsAccess != settingsAccess)
             {
                 _ProTechTPS54186348BVersion57Converter = new ProTechTPS54186348BVersion57Converter(sidSpecification, settingsAccess);
+                _sourceSidSpecification = sidSpecification;
+                _settingsAccess = settingsAccess;
             }
             _ProTechTPS54186348BVersion57Converter.Convert(userMessages);
         }

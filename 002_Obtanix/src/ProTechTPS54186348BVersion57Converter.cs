@@ -29,8 +29,9 @@ namespace Obtanix
         {
             _sourceSidSpecification = sourceSidSpecification;
             _settingsAccess = settingsAccess;
-            // Each new converter adds another handler to the process-wide resolve event, and the
-            // handler is never removed.
+            // The handler is removed before it is added, so the process-wide resolve event holds
+            // it once however many converters are built.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(FindAssembly);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(FindAssembly);
         }
 
@@ -38,8 +39,12 @@ namespace Obtanix
         public static Assembly FindAssembly(object sender, ResolveEventArgs args)
         {
             var assemblyName = new AssemblyName(args.Name).Name;
-            // Whatever assembly name is requested, only this one file under the common application
-            // data folder is offered.
+            // Only the engine's name is answered, with this one file under the common application
+            // data folder; any other name gets null.
+            if (!string.Equals(assemblyName, "9927-1684G", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
             var assemblyPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                "\\Obtanix\\ToolKit\\SettingsConversion\\9927-1684G.dll";
             // Returning null lets the runtime report the load failure normally when the file is

@@ -13,6 +13,8 @@ namespace Obtanix
         private const string TargetSpecification = "ProTechTPS 5418-6273NEW Version-184";
 
         private ProTechTPS54186273NEWVersion184Converter _ProTechTPS54186273NEWVersion184Converter;
+        private string _sourceSidSpecification;
+        private SettingsConversion.ISettingsAccess2 _settingsAccess;
 
         /// <summary>
         /// Maps each accepted source specification to its handler. Keys are matched exactly and are
@@ -65,14 +67,16 @@ namespace Obtanix
 
 
         /// <summary>
-        /// The converter is created once, on the first call. Later calls reuse it with the first
-        /// call's specification and settings access and change only the user messages.
+        /// The converter is created on the first call and again whenever the specification or
+        /// settings access differs from the last one; a call with the same ones reuses it.
         /// </summary>
         private void ExecuteProTechTPS54186273NEWVersion184Converter(string sidSpecification, SettingsConversion.ISettingsAccess2 settingsAccess, SettingsConversion.IUserMessages userMessages)
         {
-            if (_ProTechTPS54186273NEWVersion184Converter == null)
+            if (_ProTechTPS54186273NEWVersion184Converter == null || _sourceSidSpecification != sidSpecification || _settingsAccess != settingsAccess)
             {
                 _ProTechTPS54186273NEWVersion184Converter = new ProTechTPS54186273NEWVersion184Converter(sidSpecification, settingsAccess);
+                _sourceSidSpecification = sidSpecification;
+                _settingsAccess = settingsAccess;
             }
 
             _ProTechTPS54186273NEWVersion184Converter.Convert(userMessages);

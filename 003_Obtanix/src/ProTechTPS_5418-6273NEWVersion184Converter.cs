@@ -20,19 +20,23 @@ namespace Obtanix
         {
             _sourceSidSpecification = sourceSidSpecification;
             _settingsAccess = settingsAccess;
-            // Each new converter adds another resolve handler to the app domain. None of these
-            // handlers are ever removed.
+            // The handler is removed before it is added, so the app domain holds it once however
+            // many converters are built.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(FindAssembly);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(FindAssembly);
         }
 
         /// <summary>
-        /// Every assembly the runtime fails to resolve gets the same shared engine file, whatever
-        /// name was requested. If the file is absent, it returns null and resolution fails as
-        /// usual.
+        /// An engine assembly the runtime fails to resolve gets the shared engine file; any other
+        /// name gets null. If the file is absent, it returns null and resolution fails as usual.
         /// </summary>
         public static System.Reflection.Assembly FindAssembly(object sender, ResolveEventArgs args)
         {
             var targetAssembly = new System.Reflection.AssemblyName(args.Name).Name;
+            if (!string.Equals(targetAssembly, "9927-1684G", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
 
             string targetAssemblyPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Obtanix\ToolKit\SettingsConversion\9927-1684G.dll";
 

@@ -18,6 +18,8 @@ namespace Obtanix
 
         // each settings converter is instantiated once per the target
         private ProTechTPS54183630BVersion180Converter _ProTechTPS54183630BVersion180Converter;
+        private string _sourceSidSpecification;
+        private ISettingsAccess2 _settingsAccess;
 
 
         // delegates with source specification to certain converter method
@@ -84,12 +86,14 @@ namespace Obtanix
         // calls the converter method for ProTechTPS54183630BVersion180Converter
         private void ExecuteProTechTPS54183630BVersion180Converter(string sidSpecification, ISettingsAccess2 settingsAccess, IUserMessages userMessages)
         {
-            if (_ProTechTPS54183630BVersion180Converter == null)
+            if (_ProTechTPS54183630BVersion180Converter == null || _sourceSidSpecification != sidSpecification || _settingsAccess != settingsAccess)
             {
-                // The converter is built once from the first call's source specification and
-                // settings access; later calls reuse it, so a different specification or settings
-                // access passed afterwards is not picked up by this instance.
+                // The converter is built on the first call and again whenever the source
+                // specification or settings access differs from the last one; a call with the same
+                // ones reuses it.
                 _ProTechTPS54183630BVersion180Converter = new ProTechTPS54183630BVersion180Converter(sidSpecification, settingsAccess);
+                _sourceSidSpecification = sidSpecification;
+                _settingsAccess = settingsAccess;
             }
 
             this._ProTechTPS54183630BVersion180Converter.Convert(userMessages);
@@ -113,8 +117,9 @@ namespace Obtanix
             _sourceSidSpecification = sourceSidSpecification;
             _settingsAccess = settingsAccess;
 
-            // Each new converter adds another handler to the process-wide AssemblyResolve event;
-            // the handler is static, so repeated subscriptions all resolve the same file.
+            // The handler is removed before it is added, so the process-wide AssemblyResolve event
+            // holds it once however many converters are built.
+            AppDomain.CurrentDomain.AssemblyResolve -= FindAssembly;
             AppDomain.CurrentDomain.AssemblyResolve += FindAssembly; // needed to resolve 9927-1684G.DLL into the conversion DLL at runtime.
         }
 

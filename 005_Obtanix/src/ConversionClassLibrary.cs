@@ -13,6 +13,8 @@ namespace Obtanix
         private const string TargetSpecification = "ProTechTPS 5418-6348NEW Version-55";
 
         private ProTechTPS54186348NEWVersion55Converter _ProTechTPS54186348NEWVersion55Converter;
+        private string _sourceSidSpecification;
+        private ISettingsAccess2 _settingsAccess;
 
         /// <summary>
         /// Keys are source specification strings, matched exactly and case-sensitively by the
@@ -64,14 +66,16 @@ namespace Obtanix
         }
 
         /// <summary>
-        /// The converter is built once and reused. Later calls keep the specification and settings
-        /// access from the first call; only the user messages change.
+        /// The converter is built on the first call and again whenever the specification or
+        /// settings access differs from the last one; a call with the same ones reuses it.
         /// </summary>
         private void ExecuteProTechTPS54186348NEWVersion55Converter(string sidSpecification, ISettingsAccess2 settingsAccess, IUserMessages userMessages)
         {
-            if (_ProTechTPS54186348NEWVersion55Converter == null)
+            if (_ProTechTPS54186348NEWVersion55Converter == null || _sourceSidSpecification != sidSpecification || _settingsAccess != settingsAccess)
             {
                 _ProTechTPS54186348NEWVersion55Converter = new ProTechTPS54186348NEWVersion55Converter(sidSpecification, settingsAccess);
+                _sourceSidSpecification = sidSpecification;
+                _settingsAccess = settingsAccess;
             }
             _ProTechTPS54186348NEWVersion55Converter.Convert(userMessages);
         }

@@ -17,18 +17,23 @@ namespace Obtanix
         {
             _sourceSidSpecification = sourceSidSpecification;
             _settingsAccess = settingsAccess;
-            // Each new converter adds another handler to the process-wide resolve event, and none
-            // is ever removed.
+            // The handler is removed before it is added, so the process-wide resolve event holds
+            // it once however many converters are built.
+            AppDomain.CurrentDomain.AssemblyResolve -= FindAssembly;
             AppDomain.CurrentDomain.AssemblyResolve += FindAssembly;
         }
 
         /// <summary>
-        /// Answers every failed assembly load with the same file, whatever name was requested.
-        /// Returning null lets the runtime report the load failure as usual.
+        /// Answers a failed load of the engine assembly with the engine file, and any other name
+        /// with null. Returning null lets the runtime report the load failure as usual.
         /// </summary>
         public static Assembly FindAssembly(object sender, ResolveEventArgs args)
         {
             String name = new AssemblyName(args.Name).Name;
+            if (!string.Equals(name, "9927-1684G", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
             String targetPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                 "\\Obtanix\\ToolKit\\SettingsConversion\\9927-1684G.dll";
 

@@ -95,6 +95,25 @@ namespace Obtanix.PlugIn.Tests
         }
 
         [Theory]
+        [InlineData("002", "5418-6348 rev B.sid")]
+        [InlineData("003", "5418-6273 NEW.sid")]
+        [InlineData("004", "5418-3630 B.sid")]
+        [InlineData("005", "5418-6348 rev NEW.sid")]
+        public void ALibraryConvertsEachCallsOwnSourceAndSettings(string plugIn, string sidFile)
+        {
+            ISettingsConversionLibrary2 library = Library(plugIn);
+            var second = new PlugInTests();
+            _sourceSettings["_ValveTypeId._IdModuleVersion"] = "7";
+            second._sourceSettings["_AnalogInputParams._Mode"] = "2";
+
+            library.Convert("ProTechTPS Version-175", this, this);
+            library.Convert("ProTechTPS Version-177", second, this);
+
+            Assert.Equal($"Converting from ProTechTPS Version-177 to {sidFile}, settings group: Customer DVP Settings", _messages.Last());
+            Assert.Equal(second._sourceSettings, second._targetSettings);
+        }
+
+        [Theory]
         [InlineData("_LATControlParms._Par1DivLXTFast_Q23 _AnalogInputParams._Mode _ValveTypeId._IdModuleVersion", "Software update settings")]
         [InlineData("_ValveTypeId._IdModuleVersion _AnalogInputParams._Mode", "Customer DVP Settings")]
         [InlineData("_ValveTypeId._IdModuleVersion", "DVP Valve Settings")]
@@ -131,8 +150,7 @@ namespace Obtanix.PlugIn.Tests
             try
             {
                 Assert.All(findAssembly, find => Assert.Equal("9927-1684G", find(null, engine).GetName().Name));
-                // Only 004 checks the name that is asked for.
-                Assert.Equal(new[] { true, true, false, true }, findAssembly.Select(find => find(null, new ResolveEventArgs("Other")) != null));
+                Assert.All(findAssembly, find => Assert.Null(find(null, new ResolveEventArgs("Other"))));
             }
             finally
             {
