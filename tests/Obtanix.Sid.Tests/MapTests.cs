@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -46,6 +47,8 @@ namespace Obtanix.Sid.Tests
         {
             AssertReadsTheMap(new MapDocumentReader(new MemoryStream(Encoding.UTF8.GetBytes(Map))));
             AssertReadsTheMap(new MapDocumentReader(new MemoryStream(Compressed())));
+            // Plain XML on a stream that cannot seek back after the format check is refused.
+            Assert.Throws<NotSupportedException>(() => new MapDocumentReader(new GZipStream(new MemoryStream(Compressed()), CompressionMode.Decompress)));
         }
 
         [Fact]

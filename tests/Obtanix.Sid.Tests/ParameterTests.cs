@@ -94,6 +94,8 @@ namespace Obtanix.Sid.Tests
             Assert.Equal(description, Xml.RoundTrip(description));
             Assert.Equal(description.GetHashCode(), new SidDescription("Spec-1", "Trip").GetHashCode());
             Assert.NotEqual(description, new SidDescription("Spec-1", "Other"));
+            Assert.Equal(new SidDescription(null, "Trip"), new SidDescription(null, "Trip"));
+            Assert.NotEqual(new SidDescription(null, "Trip"), description);
         }
     }
 }

@@ -90,8 +90,8 @@ namespace Obtanix.Sid
             if (otherItem == null) return false;
 
             // It's not null, compare member by member
-            return (   this.SidSpecification.Equals(otherItem.SidSpecification)
-                    && this.ApplicationDescription.Equals(otherItem.ApplicationDescription));
+            return (   string.Equals(this.SidSpecification, otherItem.SidSpecification)
+                    && string.Equals(this.ApplicationDescription, otherItem.ApplicationDescription));
         }
 
 

@@ -85,8 +85,9 @@ namespace Obtanix.SidParameterMapper
             }
             catch (Exception exception)
             {
-                // Failures are only traced, not thrown. Afterwards XmlRead returns null.
+                // Failures are traced, then thrown on to the constructor's caller.
                 Trace.WriteLine("Error initializing MAP document. " + exception.Message);
+                throw;
             }
         }
 
