@@ -124,11 +124,11 @@ namespace Obtanix.Sid.Descriptors
         private bool EncodableFitsIntoAvailableStorage(string value)
         {
             string strForStorage = value;
-            // The terminator counts toward capacity. With ASCII, null termination and a size of
-            // 10, up to 9 characters fit.
+            // The preamble and terminator count toward capacity. With ASCII, null termination and
+            // a size of 10, up to 9 characters fit.
             if(_nullTerminated)
                 strForStorage += '\0';
-            return _encoding.GetByteCount(strForStorage) <= _maxSize;
+            return _encoding.GetPreamble().Length + _encoding.GetByteCount(strForStorage) <= _maxSize;
         }
 
         #region IDataTypeDescriptor Members

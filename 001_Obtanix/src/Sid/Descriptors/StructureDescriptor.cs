@@ -249,7 +249,7 @@ namespace Obtanix.Sid.Descriptors
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Name == null ? 0 : Name.GetHashCode()) ^ _fields.Count;
         }
 
         /// <summary>
