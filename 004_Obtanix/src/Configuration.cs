@@ -16,7 +16,7 @@ namespace Obtanix
         // target specification of the conversion library (specification to which the settings need to be converted)
         private const string TargetSpecification = "ProTechTPS 5418-3630B Version-180";
 
-        // each settings converter is instantiated once per the target
+        // the settings converter, with the source specification and settings access it was built for
         private ProTechTPS54183630BVersion180Converter _ProTechTPS54183630BVersion180Converter;
         private string _sourceSidSpecification;
         private ISettingsAccess2 _settingsAccess;
