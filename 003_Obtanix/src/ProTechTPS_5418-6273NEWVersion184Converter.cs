@@ -56,10 +56,8 @@ namespace Obtanix
             // The first matching marker setting decides the group, so the order of these checks
             // matters. If none match, the group stays "No Groups".
             if (_settingsAccess.SourceSettingNames.Contains("_LATControlParms._Par1DivLXTFast_Q23")) _settingsGroup = "Software update settings";
-            else
-                if (_settingsAccess.SourceSettingNames.Contains("_AnalogInputParams._Mode")) _settingsGroup = "Customer DVP Settings";
-            else
-            if (_settingsAccess.SourceSettingNames.Contains("_ValveTypeId._IdModuleVersion")) _settingsGroup = "DVP Valve Settings";
+            else if (_settingsAccess.SourceSettingNames.Contains("_AnalogInputParams._Mode")) _settingsGroup = "Customer DVP Settings";
+            else if (_settingsAccess.SourceSettingNames.Contains("_ValveTypeId._IdModuleVersion")) _settingsGroup = "DVP Valve Settings";
 
             // Building the analyzer types here is what can trigger the assembly resolve handler
             // when the engine is not loaded.
