@@ -32,8 +32,8 @@ namespace Obtanix
         /// </summary>
         public static System.Reflection.Assembly FindAssembly(object sender, ResolveEventArgs args)
         {
-            var targetAssembly = new System.Reflection.AssemblyName(args.Name).Name;
-            if (!string.Equals(targetAssembly, "9927-1684G", StringComparison.OrdinalIgnoreCase))
+            var targetAssemblyName = new System.Reflection.AssemblyName(args.Name).Name;
+            if (!string.Equals(targetAssemblyName, "9927-1684G", StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }

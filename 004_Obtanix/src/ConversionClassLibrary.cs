@@ -135,15 +135,15 @@ namespace Obtanix
 
             // The library is looked for under the machine-wide common application data folder, not
             // next to the conversion DLL, so it is found regardless of where the host loads from.
-            var result = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
+            var assemblyPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
                                 + "\\Obtanix\\ToolKit\\SettingsConversion\\9927-1684G.dll";
             // A missing file yields null rather than an exception, so the runtime reports the
             // ordinary load failure for the requested assembly.
-            if (!File.Exists(result))
+            if (!File.Exists(assemblyPath))
             {
                 return null;
             }
-            return Assembly.LoadFrom(result);
+            return Assembly.LoadFrom(assemblyPath);
         }
 
         /// <summary>
